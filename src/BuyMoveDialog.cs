@@ -15,8 +15,8 @@ public class BuyMoveDialog : Dialog
         // TileRegion.LimitType.
         int value = (int)type;
         icon.sprite = icons[value];
-        title.SetText(((int)type == (int)TileRegion.LimitType.ByMove) ? "Out of moves!" : "Time Up!");
-        message.SetText(((int)type == (int)TileRegion.LimitType.ByMove) ? "Buy more moves to continue" : "Buy more time to continue");
+        title.SetText(((int)type == (int)TileRegion.LimitType.Move) ? "Out of moves!" : "Time Up!");
+        message.SetText(((int)type == (int)TileRegion.LimitType.Move) ? "Buy more moves to continue" : "Buy more time to continue");
     }
 
     /// <summary>

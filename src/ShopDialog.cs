@@ -9,6 +9,7 @@ public class ShopDialog : CShopDialog
 	protected override void Start()
 	{
 		base.Start ();
+        FacebookController.instance.onAppRequestComplete += OnAppRequestComplete;
         // Hides the notice when CUtils.IsBuyItem returns true.
         if (CUtils.IsBuyItem())
         {

@@ -1076,10 +1076,10 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 
 	public Vector2 GetTilePosition (Vector3 touchPos)
 	{
-		// This is the inverse of GetWorldPos. 0.345 is half a tile plus the 0.065 offset, rounded
+		// This is the inverse of GetWorldPos. 0.41 is half a tile (0.345) plus the 0.065 offset, rounded
 		// to a cell index.
-		Vector2 p = new Vector2(Mathf.RoundToInt((touchPos.x - transform.position.x - 0.345f) / TILE_SIZE),
-			         Mathf.RoundToInt((touchPos.y - transform.position.y - 0.345f) / TILE_SIZE));
+		Vector2 p = new Vector2(Mathf.RoundToInt((touchPos.x - transform.position.x - 0.41f) / TILE_SIZE),
+			         Mathf.RoundToInt((touchPos.y - transform.position.y - 0.41f) / TILE_SIZE));
 		return p;
 	}
 		

@@ -1,0 +1,5 @@
+public enum DialogShow
+{
+	REPLACE_CURRENT,
+	STACK
+}

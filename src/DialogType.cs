@@ -1,0 +1,12 @@
+/// <summary>
+/// Indexes DialogController.baseDialogs.
+/// </summary>
+public enum DialogType
+{
+	StartLevel,
+	EndLevel,
+	BuyMoves,
+	Shop,
+	Pause,
+	YesNo
+}
