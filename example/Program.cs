@@ -1,6 +1,7 @@
 // The start: the host's part. Engine scenes are not written, so Scenes.cs builds each one in code; this file runs
 // frames on virtual time and takes typed commands on standard input (see the README).
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
@@ -143,10 +144,14 @@ public static class Program
 		{
 			s.Append(indent).Append(r).Append(' ');
 			for (int c = 0; c < region.numCol; c++)
-				s.Append((region.GetTiles(new Vector2(c, r)) ?? new System.Collections.Generic.List<Tile>()).Aggregate("", (code, tile) => code + Code(tile)).PadRight(7).Substring(0, 7));
+			{
+				List<Tile> stack = region.GetTiles(new Vector2(c, r)) ?? new List<Tile>();
+				// A backplane of layers 0..d shows as its top layer, as in the level code.
+				s.Append(string.Concat(stack.Where((tile, i) => !(tile is Backplane && i + 1 < stack.Count && stack[i + 1] is Backplane)).Select(Code)).PadRight(8));
+			}
 			s.AppendLine();
 		}
-		s.Append(indent).Append("  ").AppendLine(string.Concat(Enumerable.Range(0, region.numCol).Select(c => c.ToString().PadRight(7))));
+		s.Append(indent).Append("  ").AppendLine(string.Concat(Enumerable.Range(0, region.numCol).Select(c => c.ToString().PadRight(8))));
 		if (region.selectedImage.activeSelf)
 			s.Append(indent).AppendLine("selected " + region.GetTilePosition(region.selectedImage.transform.position));
 	}

@@ -355,9 +355,7 @@ namespace UnityEngine
 
 	public class Coroutine { }
 
-	public class YieldInstruction { }
-
-	public class WaitForSeconds : YieldInstruction
+	public class WaitForSeconds
 	{
 		public float seconds;
 
@@ -525,8 +523,6 @@ namespace UnityEngine
 		public static int Min(int a, int b) { return Math.Min(a, b); }
 		public static float Min(float a, float b) { return Math.Min(a, b); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f); }
-		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 	}
 
 	public static class Debug
@@ -570,14 +566,10 @@ namespace UnityEngine
 		}
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { if (Values.Remove(key)) File.WriteAllLines(path, values.Select(p => p.Key + "=" + p.Value)); }
 		public static int GetInt(string key, int defaultValue = 0) { return HasKey(key) && int.TryParse(values[key], out int v) ? v : defaultValue; }
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static float GetFloat(string key, float defaultValue = 0) { return HasKey(key) ? float.Parse(values[key], System.Globalization.CultureInfo.InvariantCulture) : defaultValue; }
-		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static string GetString(string key, string defaultValue = "") { return HasKey(key) ? values[key] : defaultValue; }
 		public static void SetString(string key, string value) { Set(key, value); }
-		public static void Save() { }
 	}
 
 	public class TextAsset : Object
@@ -669,7 +661,6 @@ namespace UnityEngine.Events
 		public List<UnityAction> calls = new List<UnityAction>();
 
 		public void AddListener(UnityAction call) { calls.Add(call); }
-		public void RemoveListener(UnityAction call) { calls.Remove(call); }
 		public void Invoke() { foreach (UnityAction call in calls.ToList()) call(); }
 	}
 }
