@@ -47,6 +47,11 @@ public static class Program
 	public static bool Run(string[] words)
 	{
 		float[] n = words[0] == "click" ? null : words.Skip(1).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray();
+		if ((words[0] == "tap" || words[0] == "drag") && TileRegion.instance == null)
+		{
+			Console.WriteLine("no board");
+			return true;
+		}
 		switch (words[0])
 		{
 			case "click":
