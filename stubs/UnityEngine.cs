@@ -408,7 +408,7 @@ namespace UnityEngine
 		internal Transform parentTransform;
 		internal List<Transform> children = new List<Transform>();
 
-		public Transform parent { get { return parentTransform; } set { SetParent(value); } }
+		public Transform parent => parentTransform;
 		public int childCount => children.Count;
 		public Vector3 lossyScale => parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
 
@@ -520,7 +520,6 @@ namespace UnityEngine
 		public static float Clamp01(float v) { return Clamp(v, 0f, 1f); }
 		public static int Max(int a, int b) { return Math.Max(a, b); }
 		public static float Max(float a, float b) { return Math.Max(a, b); }
-		public static int Min(int a, int b) { return Math.Min(a, b); }
 		public static float Min(float a, float b) { return Math.Min(a, b); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f); }
 	}
