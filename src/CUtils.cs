@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class CUtils
 {
@@ -67,6 +68,11 @@ public static class CUtils
 	{
 		Vector3 position = transform.localPosition;
 		transform.localPosition = new Vector3(position.x, y, position.z);
+	}
+
+	public static void SetText(this Text text, string value)
+	{
+		text.text = value;
 	}
 
 	public static void SetLocalScaleX(this Transform transform, float x)

@@ -20,13 +20,12 @@ public class DialogController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A new dialog of the type under this controller, hidden until ShowDialog.
+	/// A new dialog of the type under this controller, active, for the caller to set up and show.
 	/// </summary>
 	public Dialog GetDialog(DialogType type)
 	{
 		Dialog dialog = Instantiate(baseDialogs[(int)type]);
 		dialog.transform.SetParent(transform);
-		dialog.gameObject.SetActive(false);
 		return dialog;
 	}
 

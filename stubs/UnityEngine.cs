@@ -348,10 +348,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Behaviour : Component
-	{
-		public bool enabled = true;
-	}
+	public class Behaviour : Component { }
 
 	public class Coroutine { }
 
@@ -366,7 +363,7 @@ namespace UnityEngine
 	{
 		internal bool awoken, started;
 
-		internal bool Alive => !destroyed && !gameObject.isPrefab && enabled && gameObject.activeInHierarchy;
+		internal bool Alive => !destroyed && !gameObject.isPrefab && gameObject.activeInHierarchy;
 
 		internal void Wake()
 		{
@@ -383,8 +380,16 @@ namespace UnityEngine
 				Engine.Call(this, m);
 		}
 
+		/// <summary>
+		/// As in Unity, an object that is not active in the hierarchy starts nothing: an error is logged.
+		/// </summary>
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
+			if (!gameObject.activeInHierarchy)
+			{
+				Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
+				return null;
+			}
 			new Routine { owner = this, body = routine, frame = -1 }.Step();
 			return new Coroutine();
 		}
@@ -567,7 +572,6 @@ namespace UnityEngine
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static int GetInt(string key, int defaultValue = 0) { return HasKey(key) && int.TryParse(values[key], out int v) ? v : defaultValue; }
 		public static void SetInt(string key, int value) { Set(key, value); }
-		public static string GetString(string key, string defaultValue = "") { return HasKey(key) ? values[key] : defaultValue; }
 		public static void SetString(string key, string value) { Set(key, value); }
 	}
 
@@ -684,8 +688,6 @@ namespace UnityEngine.UI
 	public class Text : Graphic
 	{
 		public string text;
-
-		public void SetText(string value) { text = value; }
 	}
 
 	public class Button : Behaviour
