@@ -148,7 +148,7 @@ public class EndLevelDialog : Dialog
 	{
 		base.OnDialogCompleteClosed();
 		
-		if (loadMap)
+		if (loadMap && !reloadLevel)
 			CUtils.LoadLevel(1);
 		if (reloadLevel)
 			CUtils.LoadLevel(2);

@@ -589,7 +589,7 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 	/// <summary>
 	/// While a star mission still has stars left to hand out, a star is spawned when none is on the
 	/// board, or with a 4% chance when exactly one is. In a time-limited level with less than 15 s
-	/// left, a random tile may instead carry a clock (about a 4% chance).
+	/// left, a random tile that is not an item may carry a clock (about a 4% chance).
 	/// </summary>
 	private Tile SpawnNewItem (Vector2 position)
 	{
@@ -608,7 +608,7 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 			}
 		}
 
-		if (limitType == LimitType.Time && timer.timeValue < 15 && numClock <= 1)
+		if (tile == null && limitType == LimitType.Time && timer.timeValue < 15 && numClock <= 1)
 		{
 			if (UnityEngine.Random.Range(0, 100) > 95)
 			{
@@ -1120,8 +1120,8 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 		if (lava != null && Utils.IsNormalTile(theOther))
 		{
 			undoIfNotMatch = false;
-			OnMoveUsed();
 			StartCoroutine(ExplodeLava(lava, theOther));
+			OnMoveUsed();
 		}
 
 		if (undoIfNotMatch)

@@ -114,6 +114,16 @@ public class BoardTests : GameTest
 		Assert.Equal("Mission1|Icon <mission1>|Done <check>", Block("Mission1"));
 	}
 
+	[Fact]
+	public void UnderFifteenSeconds_RefillBringsAClock_MissionItemStillFallsIn()
+	{
+		Load(2, 110);
+		UnityEngine.Random.InitState(4);
+		Do("drag 1 0 1 1");
+		Do("wait 1.5");
+		Assert.Equal((1, 1), (Board.GetCoverTiles(t => t is Star).Count, Board.GetCoverTiles(t => t != null && t.hasClock).Count));
+	}
+
 	[Theory]
 	[InlineData("1.45 1.45")]
 	[InlineData("0.55 0.55")]

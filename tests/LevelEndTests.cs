@@ -46,6 +46,16 @@ public class LevelEndTests : GameTest
 	}
 
 	[Fact]
+	public void LastMoveOnLava_EndsOnlyAfterTheStrike()
+	{
+		Load(2, 109);
+		Tile[] hit = Tiles("0 2;2 1;1 0");
+		Do("drag 1 1 1 0");
+		Until(() => Find<BuyMoveDialog>() != null);
+		Assert.All(hit, t => Assert.True(Gone(t)));
+	}
+
+	[Fact]
 	public void OutOfMoves_ShowsBuyMoreDialog()
 	{
 		FailLevel101();
