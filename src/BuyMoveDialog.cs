@@ -13,10 +13,9 @@ public class BuyMoveDialog : Dialog
     {
         // The limit type's numeric value indexes icons, so icons must be ordered like
         // TileRegion.LimitType.
-        int value = (int)type;
-        icon.sprite = icons[value];
-        title.SetText(((int)type == (int)TileRegion.LimitType.Move) ? "Out of moves!" : "Time Up!");
-        message.SetText(((int)type == (int)TileRegion.LimitType.Move) ? "Buy more moves to continue" : "Buy more time to continue");
+        icon.sprite = icons[(int)type];
+        title.SetText((type == TileRegion.LimitType.Move) ? "Out of moves!" : "Time Up!");
+        message.SetText((type == TileRegion.LimitType.Move) ? "Buy more moves to continue" : "Buy more time to continue");
     }
 
     /// <summary>

@@ -59,7 +59,7 @@ public class EndLevelDialog : Dialog
 		pointStatus.SetText("Get " + point + " points");
 		
 		collectStatus.SetActiveSprite(enoughCollect);
-		if ((int)missions[0].missionType == (int)Mission.Type.Backplane)
+		if (missions[0].missionType == Mission.Type.Backplane)
 		{
 			if (missions.Count == 1)
 				collectStatus.SetText("Eliminate all backplanes");
@@ -70,7 +70,7 @@ public class EndLevelDialog : Dialog
 		{
 			collectStatus.SetText("Collect specified items");
 		}
-		missionRegion.transform.localPosition = ((int)missions[0].missionType == (int)Mission.Type.Backplane && missions.Count > 1) ? new Vector3(0, -40) : new Vector3(0, -20);
+		missionRegion.transform.localPosition = (missions[0].missionType == Mission.Type.Backplane && missions.Count > 1) ? new Vector3(0, -40) : new Vector3(0, -20);
 		float scale = (missions.Count <= 2) ? 1 : 0.9f;
 		// Slot spacing: 1 mission gives 260, 2 give 130, 3 give 120.
 		int spaceDistance = (missions.Count == 3 ? 360 : 260) / missions.Count;

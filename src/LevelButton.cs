@@ -31,7 +31,7 @@ public class LevelButton : MonoBehaviour
             stars[2].gameObject.SetActive(numStar >= 3);
         }
         else if (level == unlockLevel) {
-            GameObject effect = (GameObject)Object.Instantiate(levelEffect, transform.position, Quaternion.identity);           
+            GameObject effect = Object.Instantiate(levelEffect, transform.position, Quaternion.identity);           
             effect.transform.SetParent(transform);
             effect.transform.localScale = Vector3.one;
         }

@@ -62,7 +62,7 @@ public class ShopDialog : CShopDialog
         GoogleAnalyticsV3.instance.LogEvent("Facebook", "invite friends", "invite friends", 0);
         // The 10 credited here must match the 10 shown in the message.
         CurrencyController.CreditBalance(10);
-        string msg = "You have just received " + (10) + " rubies!";
+        string msg = "You have just received " + 10 + " rubies!";
         Toast.instance.ShowMessage(msg, 1.5f);
     }
 

@@ -56,7 +56,7 @@ public class StartLevelDialog : Dialog
 		}
 		
 		// At least one target must be above zero, or missions[0] throws.
-		if ((int)missions[0].missionType == (int)Mission.Type.Backplane)
+		if (missions[0].missionType == Mission.Type.Backplane)
 		{
 			if (missions.Count == 1)
 				collect.text = "Eliminate all backplanes";
@@ -68,7 +68,7 @@ public class StartLevelDialog : Dialog
 			collect.text = "Collect specified items";
 		}
 		
-		missionRegion.transform.localPosition = ((int)missions[0].missionType == (int)Mission.Type.Backplane && missions.Count > 1) ? new Vector3(0, -40) : new Vector3(0, -20);
+		missionRegion.transform.localPosition = (missions[0].missionType == Mission.Type.Backplane && missions.Count > 1) ? new Vector3(0, -40) : new Vector3(0, -20);
 		float scale = (missions.Count <= 2) ? 1 : 0.9f;
 		// Spacing here is 240 for one mission, 120 for two, 100 for three, tighter than the end
 		// dialog.

@@ -21,7 +21,7 @@ public class Thunder : Tile
     public void Explode(Tile begin, Tile end)
     {
         Vector3 effectPosition = (end.transform.position + begin.transform.position) / 2;
-        GameObject thunderLightning = (GameObject)Instantiate(MonoUtils.instance.thunderLightning, effectPosition, Quaternion.identity);
+        GameObject thunderLightning = Instantiate(MonoUtils.instance.thunderLightning, effectPosition, Quaternion.identity);
         thunderLightning.transform.SetParent(TileRegion.instance.transform);
         thunderLightning.transform.localScale = new Vector3(1.2f, 0.7f, 0);
         thunderLightning.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, isHorizontal ? 0 : 90));

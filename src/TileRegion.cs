@@ -11,7 +11,7 @@ using UnityEngine.UI;
 
 public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 {
-	public enum LimitType : int
+	public enum LimitType
 	{
 		Move,
 		Time
@@ -249,7 +249,7 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 
 	private void SpawnBackground (int row, int col)
 	{
-		GameObject go = (GameObject)Instantiate(MonoUtils.instance.tileBG);
+		GameObject go = Instantiate(MonoUtils.instance.tileBG);
 		go.transform.SetParent(backgroundRegion);
 		go.transform.localScale = Vector3.one;
 		go.transform.position = GetWorldPos(row, col);
@@ -265,7 +265,7 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 
 		for (int i = 0; i <= type; i++)
 		{
-			Backplane backplane = (Backplane)Instantiate(MonoUtils.instance.backplanes[i]);
+			Backplane backplane = Instantiate(MonoUtils.instance.backplanes[i]);
 			backplane.transform.SetParent(backplaneRegion);
 			backplane.transform.localScale = Vector3.one;
 			backplane.transform.position = GetWorldPos(row, col);
@@ -295,7 +295,7 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 					{
 						Vector3 dir = i == 0 ? Vector3.up : i == 1 ? Vector3.down : i == 2 ? Vector3.left : Vector3.right;
 						float angle = i == 0 ? 180 : i == 1 ? 0 : i == 2 ? -90 : 90;
-						GameObject border = (GameObject)Instantiate(MonoUtils.instance.borderPrefab);
+						GameObject border = Instantiate(MonoUtils.instance.borderPrefab);
 						border.transform.SetParent(borderRegion);
 						border.transform.localScale = Vector3.one;
 						border.transform.localRotation = Quaternion.Euler(0, 0, angle);
@@ -380,7 +380,7 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 
 				foreach (int index in indexes)
 				{
-					GameObject conner = (GameObject)Instantiate(MonoUtils.instance.corners[index]);
+					GameObject conner = Instantiate(MonoUtils.instance.corners[index]);
 					conner.transform.position = GetWorldPos(position) + dirs[i] * (TILE_SIZE / 2);
 					conner.transform.SetParent(borderRegion);
 					conner.transform.localScale = conner.transform.localScale / 100;
@@ -445,7 +445,7 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 
 		if (Utils.IsNormalTile(itemType))
 		{
-			tile = (NormalTile)Instantiate(MonoUtils.instance.tileNormal);
+			tile = Instantiate(MonoUtils.instance.tileNormal);
 			int type;
 
 			if (itemType.Contains("r"))
@@ -493,7 +493,7 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 		}
 		else if (itemType == "-")
 		{
-			tile = (Tile)Instantiate(MonoUtils.instance.tileHole);
+			tile = Instantiate(MonoUtils.instance.tileHole);
 		}
 		else if (Utils.IsStoneTile(itemType))
 		{
@@ -504,7 +504,7 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 				if (itemType[index + 1] == '0' || itemType[index + 1] == '1')
 				{
 					int stype = (int)Char.GetNumericValue(itemType[index + 1]);
-					tile = (Stone)Instantiate(MonoUtils.instance.stones[stype]);
+					tile = Instantiate(MonoUtils.instance.stones[stype]);
 				}
 				else
 				{
@@ -521,29 +521,29 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 		else if (Utils.IsStarTile(itemType))
 		{
 			int type = (int)Char.GetNumericValue(itemType[1]);
-			tile = (Star)Instantiate(MonoUtils.instance.stars[type - 1]);
+			tile = Instantiate(MonoUtils.instance.stars[type - 1]);
 			currentStars.Add(tile);
 			Mission m = missions.Find(x => x.itemID == type);
 			m.numdDistribution++;
 		}
 		else if (itemType == "e")
 		{
-			tile = (Lava)Instantiate(MonoUtils.instance.lava);
+			tile = Instantiate(MonoUtils.instance.lava);
 			lavas.Add(tile);
 		}
 		else if (itemType == "i0" || itemType == "i1" || itemType == "i2")
 		{
 			int type = (int)Char.GetNumericValue(itemType[1]);
-			tile = (Ice)Instantiate(MonoUtils.instance.ice);
+			tile = Instantiate(MonoUtils.instance.ice);
 			tile.GetComponent<Ice>().SetType(type);
 		}
 		else if (itemType.Contains("b"))
 		{
-			tile = (Box)Instantiate(MonoUtils.instance.box);
+			tile = Instantiate(MonoUtils.instance.box);
 		}
 		else if (itemType.Contains("t"))
 		{
-			tile = (Thunder)Instantiate(MonoUtils.instance.tileThunder);
+			tile = Instantiate(MonoUtils.instance.tileThunder);
 			int index = itemType.IndexOf('t');
 			int type = (int)Char.GetNumericValue(itemType[index + 1]);
 			tile.type = (Tile.TileType)type;
@@ -552,7 +552,7 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 		}
 		else if (itemType.Contains("f"))
 		{
-			tile = (Tile)Instantiate(MonoUtils.instance.tileFire);
+			tile = Instantiate(MonoUtils.instance.tileFire);
 			int index = itemType.IndexOf('f');
 			int type = (int)Char.GetNumericValue(itemType[index + 1]);
 			tile.type = (Tile.TileType)type;
@@ -576,7 +576,7 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 		if (itemType.Contains("l"))
 		{
 			tile.hasLock = true;
-			GameObject go = (GameObject)Instantiate(MonoUtils.instance.lockCover, tile.transform.position, Quaternion.identity);
+			GameObject go = Instantiate(MonoUtils.instance.lockCover, tile.transform.position, Quaternion.identity);
 			go.name = "LockCover";
 			go.transform.SetParent(coverRegion);
 			go.transform.localScale = Vector3.one;
@@ -613,7 +613,7 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 			if (UnityEngine.Random.Range(0, 100) > 95)
 			{
 				tile = SpawnItem("r", position);
-				Clock clock = (Clock)Instantiate(MonoUtils.instance.clock, tile.transform.position + Utils.GetDeltaY(tile) * Vector3.up, Quaternion.identity);
+				Clock clock = Instantiate(MonoUtils.instance.clock, tile.transform.position + Utils.GetDeltaY(tile) * Vector3.up, Quaternion.identity);
 				clock.name = "Clock";
 				clock.onMoveComplete += OnClockMoveComplete;
 				clock.transform.SetParent(tile.transform);
@@ -1679,7 +1679,7 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 		while ((limitType == LimitType.Move && numMove.Number > 0) || (limitType == LimitType.Time && timer.timeValue > 0))
 		{
 			hasMove = true;
-			GameObject bonusMove = (GameObject)Instantiate(MonoUtils.instance.bonusMove, numMove.transform.position, Quaternion.identity);
+			GameObject bonusMove = Instantiate(MonoUtils.instance.bonusMove, numMove.transform.position, Quaternion.identity);
 			Tile[] tiles = GetCoverTiles(x => x != null && Utils.IsNormalTile(x) && !x.hasThunder).ToArray();
 
 			if (tiles.Length == 0)
@@ -1824,7 +1824,7 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 			}
 
 			centerPos /= positions.Count;
-			CScore go = (CScore)Instantiate(MonoUtils.instance.score, centerPos + Vector3.up * 0.3f, Quaternion.identity);
+			CScore go = Instantiate(MonoUtils.instance.score, centerPos + Vector3.up * 0.3f, Quaternion.identity);
 			go.transform.SetParent(scoreRegion);
 			go.transform.localScale = Vector3.one;
 			go.UpdateColor((int)tiles[0].type);
