@@ -17,7 +17,7 @@ public class Mission
     public bool isCompleted;
     public int itemID;
     public Vector3 imagePosition; //position of image of Mission
-    public int numdDistribution;//so luong tile se phan bo
+    public int numDistribution;//so luong tile se phan bo
 
     public int Current
     {

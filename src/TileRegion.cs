@@ -72,7 +72,7 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 	private List<Mission> missions = new List<Mission>();
 	private List<Tile> currentStars = new List<Tile>();
 	private List<Tile> swappingTiles = new List<Tile>();
-	private List<Clock> clockes = new List<Clock>();
+	private List<Clock> clocks = new List<Clock>();
 	private List<Tile> lavas = new List<Tile>();
 	private List<Vector2> backgrounds = new List<Vector2>();
 	private bool isRandomOnLoad = true;
@@ -128,11 +128,11 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 			for (int c = 0; c < numCol; c++)
 			{
 				string itemType = items[c];
-				int? backplanType = Utils.GetBackplane(itemType);
+				int? backplaneType = Utils.GetBackplane(itemType);
 
-				if (backplanType != null)
+				if (backplaneType != null)
 				{
-					SpawnBackplane(r, c, backplanType.Value);
+					SpawnBackplane(r, c, backplaneType.Value);
 				}
 
 				Tile tile = SpawnItem(itemType, r, c);
@@ -229,9 +229,9 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 
 	private void LoadLimitType (JSONNode N)
 	{
-		string limt = N["limit_type"].Value;
+		string limit = N["limit_type"].Value;
 
-		limitType = limt == "time" ? LimitType.Time : LimitType.Move;
+		limitType = limit == "time" ? LimitType.Time : LimitType.Move;
 		timeRegion.SetActive(limitType == LimitType.Time);
 		moveRegion.SetActive(limitType == LimitType.Move);
 
@@ -352,25 +352,25 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 
 				// Inner corner: both edge neighbours have background, but the diagonal between
 				// them does not.
-				if (HasConner(positions, 3, 7, 6))
+				if (HasCorner(positions, 3, 7, 6))
 				{
 					indexes.Add(4);
 					dirs.Add(new Vector3(-1, -1));
 				}
 
-				if (HasConner(positions, 1, 3, 0))
+				if (HasCorner(positions, 1, 3, 0))
 				{
 					indexes.Add(5);
 					dirs.Add(new Vector3(-1, +1));
 				}
 
-				if (HasConner(positions, 1, 5, 2))
+				if (HasCorner(positions, 1, 5, 2))
 				{
 					indexes.Add(6);
 					dirs.Add(new Vector3(+1, +1));
 				}
 
-				if (HasConner(positions, 5, 7, 8))
+				if (HasCorner(positions, 5, 7, 8))
 				{
 					indexes.Add(7);
 					dirs.Add(new Vector3(+1, -1));
@@ -380,10 +380,10 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 
 				foreach (int index in indexes)
 				{
-					GameObject conner = Instantiate(MonoUtils.instance.corners[index]);
-					conner.transform.position = GetWorldPos(position) + dirs[i] * (TILE_SIZE / 2);
-					conner.transform.SetParent(borderRegion);
-					conner.transform.localScale = conner.transform.localScale / 100;
+					GameObject corner = Instantiate(MonoUtils.instance.corners[index]);
+					corner.transform.position = GetWorldPos(position) + dirs[i] * (TILE_SIZE / 2);
+					corner.transform.SetParent(borderRegion);
+					corner.transform.localScale = corner.transform.localScale / 100;
 					i++;
 				}
 			}
@@ -396,7 +396,7 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 		return ps.FindAll(x => !backgrounds.Contains(x)).Count == ps.Count;
 	}
 
-	private bool HasConner (List<Vector2> positions, params int[] indexes)
+	private bool HasCorner (List<Vector2> positions, params int[] indexes)
 	{
 		return backgrounds.Contains(positions[indexes[0]]) && backgrounds.Contains(positions[indexes[1]]) && !backgrounds.Contains(positions[indexes[2]]);
 	}
@@ -524,7 +524,7 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 			tile = Instantiate(MonoUtils.instance.stars[type - 1]);
 			currentStars.Add(tile);
 			Mission m = missions.Find(x => x.itemID == type);
-			m.numdDistribution++;
+			m.numDistribution++;
 		}
 		else if (itemType == "e")
 		{
@@ -594,7 +594,7 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 	private Tile SpawnNewItem (Vector2 position)
 	{
 		Tile tile = null;
-		Mission[] ms = missions.FindAll(x => x.numdDistribution < x.missionTarget && !(x.missionType == Mission.Type.Backplane)).ToArray();
+		Mission[] ms = missions.FindAll(x => x.numDistribution < x.missionTarget && x.missionType != Mission.Type.Backplane).ToArray();
 
 		if (ms.Length > 0)
 		{
@@ -620,7 +620,7 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 				clock.transform.localScale = Vector3.one;
 				tile.hasClock = true;
 				numClock++;
-				clockes.Add(clock);
+				clocks.Add(clock);
 			}
 		}
 
@@ -634,7 +634,7 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 
 	private void OnClockMoveComplete (Clock clock)
 	{
-		clockes.Remove(clock);
+		clocks.Remove(clock);
 	}
 
 	private Vector3 GetWorldPos (int row, int col)
@@ -840,7 +840,7 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 
 	private IEnumerator CheckMoveTilesComplete (Action onMoveTilesComplete)
 	{
-		while (TileUtils.AreTilesMoving(movingTiles) || clockes.Find(x => x.isFlying) != null)
+		while (TileUtils.AreTilesMoving(movingTiles) || clocks.Find(x => x.isFlying) != null)
 		{
 			yield return new WaitForSeconds(0.1f);
 		}
