@@ -1078,9 +1078,8 @@ public class TileRegion : MonoBehaviour, IDragHandler, IPointerDownHandler
 	{
 		// This is the inverse of GetWorldPos. 0.41 is half a tile (0.345) plus the 0.065 offset, rounded
 		// to a cell index.
-		Vector2 p = new Vector2(Mathf.RoundToInt((touchPos.x - transform.position.x - 0.41f) / TILE_SIZE),
+		return new Vector2(Mathf.RoundToInt((touchPos.x - transform.position.x - 0.41f) / TILE_SIZE),
 			         Mathf.RoundToInt((touchPos.y - transform.position.y - 0.41f) / TILE_SIZE));
-		return p;
 	}
 		
 	/// <summary>
